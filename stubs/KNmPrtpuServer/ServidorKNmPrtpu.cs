@@ -103,7 +103,8 @@ namespace KNmPrtpuServer
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             ValidarSesion();
-            return Paquete(Registros(ProviderName).Where(r => r == Texto(Row)));
+            string fila = Texto(Row);
+            return Paquete(Registros(ProviderName).Where(r => r == fila));
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
