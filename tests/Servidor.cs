@@ -5,10 +5,14 @@ using System.ServiceModel;
 using KNmPrtpuBD;
 using Xunit;
 
+// Mono's System.Configuration is not thread-safe: two hosts or channels built at once can fail
+// while reading the configuration, so the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KNmPrtpuBD.Tests
 {
     /// <summary>
-    /// The stand-in server on a free port of localhost, so that test classes run side by side.
+    /// The stand-in server on a free port of localhost, one for each test class.
     /// </summary>
     public class Servidor : IDisposable
     {
