@@ -39,7 +39,7 @@ namespace KNmPrtpuBD
     {
         /// <summary>
         /// A sessionful channel (the contract requires a session), replaced on every Set_Appserver
-        /// call; the channel that was replaced is neither closed nor aborted.
+        /// call; the channel that was replaced is aborted.
         /// </summary>
         private IKNmPrtpuWCF com;
         private object g_data_in;
@@ -74,8 +74,8 @@ namespace KNmPrtpuBD
         }
         #region IAppServer Members
         /// <summary>
-        /// Connection failures and timeouts get exactly one retry after reconnecting; a failure in
-        /// the retry propagates raw, not wrapped in a COMException.
+        /// Connection failures get exactly one retry after reconnecting; a failure in the retry
+        /// propagates raw, not wrapped in a COMException. A timeout reconnects without a retry.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -101,13 +101,12 @@ namespace KNmPrtpuBD
                     return DBNull.Value;
                 return resfinal;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex2)
             {
+                // The server may already have applied the delta, so it is not sent again: the
+                // session is rebuilt and the caller is told.
                 InicializaServer();
-                object resfinal = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resfinal == null)
-                    return DBNull.Value;
-                return resfinal;
+                throw new COMException(String.Format("{0}{1}", ex2.GetType().FullName, Message));
             }
             catch (Exception ex) //Atrapa todas las excepciones
             {
@@ -342,6 +341,8 @@ namespace KNmPrtpuBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmPrtpuWCF>(valueA, valueB).Channel;
         }
 
@@ -604,14 +605,13 @@ namespace KNmPrtpuBD
                 pDataOUT = ret;
                 return res;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex2)
             {
+                // The server may already have run the statement, so it is not sent again: the
+                // session is rebuilt and the caller is told.
                 InicializaServer();
-                object[] valor = (object[])pDataIN;
-                object[] ret;
-                int res = com.EjecutarSQL(valor, out ret, out pStError);
-                pDataOUT = ret;
-                return res;
+                COMException myex = new COMException(String.Format("{0}{1}", ex2.GetType().FullName, "  " + Message));
+                throw myex;
             }
             catch (Exception ex)
             {

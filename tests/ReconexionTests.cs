@@ -6,8 +6,8 @@ using Xunit;
 namespace KNmPrtpuBD.Tests
 {
     /// <summary>
-    /// Job 12: the server goes away and comes back on the same address; each call below is the
-    /// first one on the dropped session.
+    /// Job 12: the server goes away and comes back on the same address; each call right after a
+    /// restart is the first one on the dropped session, which on this runtime fails with a timeout.
     /// </summary>
     public class ReconexionTests
     {
@@ -27,9 +27,12 @@ namespace KNmPrtpuBD.Tests
             {
                 object salida, owner = null, parametros = DBNull.Value;
                 string error;
-                int recs;
+                int recs, errores;
                 Reiniciar(servidor);
+                Assert.EndsWith(Expirado, Assert.Throws<COMException>(() => kn.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error)).Message);
                 Assert.Equal(0, kn.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
+                Reiniciar(servidor);
+                Assert.EndsWith(Expirado, Assert.Throws<COMException>(() => kn.AS_ApplyUpdates("clientes", "Ana", 0, out errores, ref owner)).Message);
                 Reiniciar(servidor);
                 kn.AS_GetRecords("clientes", -1, out recs, 0, null, ref parametros, ref owner);
                 Assert.Equal(0, recs);
