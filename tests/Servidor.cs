@@ -12,7 +12,7 @@ using Xunit;
 namespace KNmPrtpuBD.Tests
 {
     /// <summary>
-    /// The stand-in server on a free port of localhost, one for each test class.
+    /// The stand-in server on a free port of localhost.
     /// </summary>
     public class Servidor : IDisposable
     {
