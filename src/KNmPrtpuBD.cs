@@ -15,7 +15,7 @@ namespace KNmPrtpuBD
     [ComVisible(true)]
     public interface IKNmPrtpu
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -45,8 +45,8 @@ namespace KNmPrtpuBD
         private object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
         /// <summary>
         /// Shown in place of the transport's own text for timeouts and for some communication
         /// failures, on the assumption that an idle session expired.
@@ -61,7 +61,7 @@ namespace KNmPrtpuBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // The login is replayed with the data from the last ProgramLogin call, so a reconnect
             // only works after a login has run at least once; before that g_data_in is null and
             // the cast inside ProgramLogin fails.
@@ -337,13 +337,13 @@ namespace KNmPrtpuBD
         /// <summary>
         /// Keeps the two values so that InicializaServer can rebuild the channel after a failure.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKNmPrtpuWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmPrtpuWCF>(server, service).Channel;
         }
 
         #region KNmPrtpuBD
