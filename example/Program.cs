@@ -5,7 +5,7 @@ using KNmPrtpuBD;
 namespace Ejemplo
 {
     /// <summary>
-    /// Plays the COM client's part: creates KNmPrtpu, connects, logs in and runs each job once.
+    /// Plays the COM client's part: creates KNmPrtpu, connects, logs in and calls each member once.
     /// </summary>
     public class Program
     {

@@ -6,8 +6,8 @@ using Xunit;
 namespace KNmPrtpuBD.Tests
 {
     /// <summary>
-    /// Job 12: the server goes away and comes back on the same address; each call right after a
-    /// restart is the first one on the dropped session, which on this runtime fails with a timeout.
+    /// The server goes away and comes back on the same address; each call right after a restart is
+    /// the first one on the dropped session, which on this runtime fails with a timeout.
     /// </summary>
     public class ReconexionTests
     {

@@ -8,14 +8,14 @@ using Xunit;
 namespace KNmPrtpuBD.Tests
 {
     /// <summary>
-    /// One test a job of KNmPrtpu, each on its own session of one stand-in server, then the rules
-    /// that the jobs rest on.
+    /// KNmPrtpu's calls, each test on its own session of one stand-in server, then the rules that
+    /// the calls rest on.
     /// </summary>
-    public class TrabajosTests : IClassFixture<Servidor>
+    public class KNmPrtpuTests : IClassFixture<Servidor>
     {
         private readonly Servidor servidor;
 
-        public TrabajosTests(Servidor servidor)
+        public KNmPrtpuTests(Servidor servidor)
         {
             this.servidor = servidor;
         }
